@@ -1,0 +1,51 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace TalraVan
+{
+    internal static class DpiHelper
+    {
+        /// <summary>
+        /// These are the Win32 pseudo-handle values for the awareness contexts.
+        /// </summary>
+        private static readonly IntPtr DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2 = new IntPtr(-4);
+        private static readonly IntPtr DPI_AWARENESS_CONTEXT_SYSTEM_AWARE = new IntPtr(-2);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        private static extern IntPtr SetThreadDpiAwarenessContext(IntPtr dpiContext);
+
+        private static bool _initialized;
+
+        /// <summary>
+        /// Sets the thread DPI awareness to PER_MONITOR_AWARE_V2 before opening any forms,
+        /// falling back to SYSTEM_AWARE when that call is not available.
+        /// Only the calling thread is changed.
+        /// </summary>
+        internal static void Initialize()
+        {
+            // Runs once per process, even though only the calling thread is changed; later calls
+            // on another thread skip the setup.
+            if (_initialized) return;
+            _initialized = true;
+
+            try
+            {
+                // Where the entry point is missing, the call throws, which leads to the fallback;
+                // a failure result from the call itself does not.
+                SetThreadDpiAwarenessContext(DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2);
+                return; // successfully set DPI awareness, no need to fall through
+            }
+            catch { }
+
+            // Fallback: SYSTEM_AWARE if PerMonitorV2 not supported
+            try
+            {
+                SetThreadDpiAwarenessContext(DPI_AWARENESS_CONTEXT_SYSTEM_AWARE);
+            }
+            catch
+            {
+                // No context API on this system - nothing we can do.
+            }
+        }
+    }
+}
