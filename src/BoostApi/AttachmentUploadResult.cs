@@ -1,0 +1,7 @@
+namespace TalraVan.BoostApi
+{
+    public class AttachmentUploadResult
+    {
+        public string Id { get; set; }
+    }
+}
