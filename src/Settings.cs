@@ -20,16 +20,18 @@ namespace TalraVan
 
             var settings = new SettingsData();
             // A missing file, or missing lines, leave the empty defaults in place. The endpoint is
-            // never read from the file and always stays at the built-in URL.
+            // read from an optional third line and otherwise stays at the built-in URL.
             if (File.Exists(filepath))
             {
-                // The first line is ApiID and the second UserID; Save writes them in the same
-                // order.
+                // The first line is ApiID, the second UserID and the third Endpoint; Save writes
+                // them in the same order.
                 var lines = File.ReadAllLines(filepath);
                 if (lines.Length > 0)
                     settings.ApiID = lines[0];
                 if (lines.Length > 1)
                     settings.UserID = lines[1];
+                if (lines.Length > 2)
+                    settings.Endpoint = lines[2];
             }
             return settings;
         }
@@ -39,6 +41,7 @@ namespace TalraVan
             List<string> lines = new List<string>();
             lines.Add(data.ApiID);
             lines.Add(data.UserID);
+            lines.Add(data.Endpoint);
 
             var filepath = GetSettingsPath();
             // The folder is created first because WriteAllLines does not create missing
