@@ -319,6 +319,9 @@ namespace TalraVan.UI
                             lstResults.SelectedIndex = 0;
                         }
 
+                        // Show "No records found" when the search found nothing
+                        lblStatus.Visible = (lstResults.Items.Count == 0);
+
                         // Show More Results button if there's a next page
                         cmdMore.Visible = results.MoreAvailable;
 
