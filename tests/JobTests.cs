@@ -165,7 +165,7 @@ namespace TalraVan.Tests
             Assert.Equal("Export worksheet: Success", ExportAndReadMessageBox(worksheet));
 
             var kept = XDocument.Load(Directory.GetFiles(standIn.Folder, "worksheet-*").Except(before).Single());
-            Assert.Empty(kept.Descendants().Where(e => e.Name.LocalName.EndsWith("PlanPath")));
+            Assert.DoesNotContain(kept.Descendants(), e => e.Name.LocalName.EndsWith("PlanPath"));
             var attachment = Assert.Single(kept.Root.Element("Attachments").Elements("Attachment"));
             Assert.Equal("CutPlan", (string)attachment.Attribute("Type"));
             Assert.Equal("cutplan.png", (string)attachment.Attribute("FileName"));

@@ -49,9 +49,7 @@ app.MapPost("/desktop/products", (JsonObject query) =>
 
 app.MapPost("/desktop/attachment", async (HttpRequest request) =>
 {
-    var file = (await request.ReadFormAsync()).Files["file"];
-    if (file == null)
-        return Results.BadRequest("The request has no file part.");
+    var file = (await request.ReadFormAsync()).Files["file"]!;
     var id = Guid.NewGuid().ToString("N");
     using (var stream = File.Create(Path.Combine(folder, id + "-" + Path.GetFileName(file.FileName))))
         await file.CopyToAsync(stream);
