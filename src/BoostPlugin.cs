@@ -18,8 +18,8 @@ namespace TalraVan
         public void Configure(string xml)
         {
             DpiHelper.Initialize();
-            Configure configure = new Configure();
-            configure.ShowDialog();
+            using (Configure configure = new Configure())
+                configure.ShowDialog();
         }
 
         public string GetName(string action)

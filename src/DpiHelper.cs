@@ -18,7 +18,7 @@ namespace TalraVan
 
         /// <summary>
         /// Sets the thread DPI awareness to PER_MONITOR_AWARE_V2 before opening any forms,
-        /// falling back to SYSTEM_AWARE when that call is not available.
+        /// falling back to SYSTEM_AWARE when that context is rejected.
         /// Only the calling thread is changed.
         /// </summary>
         internal static void Initialize()
@@ -30,10 +30,9 @@ namespace TalraVan
 
             try
             {
-                // Where the entry point is missing, the call throws, which leads to the fallback;
-                // a failure result from the call itself does not.
-                SetThreadDpiAwarenessContext(DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2);
-                return; // successfully set DPI awareness, no need to fall through
+                // A zero result means the context was rejected, which leads to the fallback.
+                if (SetThreadDpiAwarenessContext(DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2) != IntPtr.Zero)
+                    return; // successfully set DPI awareness, no need to fall through
             }
             catch { }
 

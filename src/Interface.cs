@@ -17,14 +17,16 @@ namespace TalraVan
     {
         public DesktopCustomer GetCustomer()
         {
-            CustomerSearch searchForm = new CustomerSearch();
-            if (searchForm.ShowDialog() == DialogResult.OK)
+            using (CustomerSearch searchForm = new CustomerSearch())
             {
-                return searchForm.SelectedCustomer;
-            }
-            else
-            {
-                return null;
+                if (searchForm.ShowDialog() == DialogResult.OK)
+                {
+                    return searchForm.SelectedCustomer;
+                }
+                else
+                {
+                    return null;
+                }
             }
         }
 
@@ -34,18 +36,20 @@ namespace TalraVan
         /// </summary>
         public DesktopProductCollection GetProducts(string criteriaXml)
         {
-            ProductSearch searchForm = new ProductSearch();
-            if (searchForm.ShowDialog() == DialogResult.OK)
+            using (ProductSearch searchForm = new ProductSearch())
             {
-                DesktopProductCollection pc = new DesktopProductCollection();
-                pc.Products = new List<DesktopProduct>();
-                if (searchForm.SelectedProduct != null)
-                    pc.Products.Add(searchForm.SelectedProduct);
-                return pc;
-            }
-            else
-            {
-                return null;
+                if (searchForm.ShowDialog() == DialogResult.OK)
+                {
+                    DesktopProductCollection pc = new DesktopProductCollection();
+                    pc.Products = new List<DesktopProduct>();
+                    if (searchForm.SelectedProduct != null)
+                        pc.Products.Add(searchForm.SelectedProduct);
+                    return pc;
+                }
+                else
+                {
+                    return null;
+                }
             }
         }
 
@@ -104,11 +108,13 @@ namespace TalraVan
                 }
                 catch
                 {
-                    // if upload fails, still remove path element so Boost won't try to open missing file
+                    // A failed upload stops the export, so its error is shown and the worksheet is
+                    // not sent without that attachment.
+                    throw;
                 }
 
-                // Every path element is removed whether the upload worked or not, so the server
-                // never receives local file paths.
+                // Every uploaded path element is removed, so the server never receives local file
+                // paths.
                 element.Remove(); // remove the path node from the doc
             }
 

@@ -161,6 +161,7 @@ namespace TalraVan.UI
             }
             catch (Exception ex)
             {
+                if (!newSearch) SearchPage--;
                 this.Invoke(new MethodInvoker(() =>
                 {
                     SetDialogBusyState(false);

@@ -277,8 +277,8 @@ namespace TalraVan.UI
             }
             else
             {
-                // Incremented before the request, so a failed page is skipped on the next More
-                // Results click.
+                // Incremented before the request, and put back if it fails, so the next More
+                // Results click asks for the same page again.
                 SearchPage++;
             }
 
@@ -332,6 +332,7 @@ namespace TalraVan.UI
             }
             catch (Exception ex)
             {
+                if (!newSearch) SearchPage--;
                 // Any failure, including network errors, ends up here; the busy state must be
                 // cleared first because it hides lblError.
                 this.Invoke(new MethodInvoker(() =>
