@@ -97,21 +97,14 @@ namespace TalraVan
                 // "CutPlanPath" gives the attachment type "CutPlan".
                 string attachmentType = element.Name.LocalName.Replace("Path", "");
 
-                try
-                {
-                    var uploadResult = await BoostApiService.UploadAttachment(filePath);
+                // A failed upload throws and stops the export, so its error is shown and the
+                // worksheet is not sent without that attachment.
+                var uploadResult = await BoostApiService.UploadAttachment(filePath);
 
-                    attachments.Add(new XElement("Attachment",
-                        new XAttribute("Type", attachmentType),
-                        new XAttribute("FileName", Path.GetFileName(filePath)),
-                        new XAttribute("Id", uploadResult.Id)));
-                }
-                catch
-                {
-                    // A failed upload stops the export, so its error is shown and the worksheet is
-                    // not sent without that attachment.
-                    throw;
-                }
+                attachments.Add(new XElement("Attachment",
+                    new XAttribute("Type", attachmentType),
+                    new XAttribute("FileName", Path.GetFileName(filePath)),
+                    new XAttribute("Id", uploadResult.Id)));
 
                 // Every uploaded path element is removed, so the server never receives local file
                 // paths.
